@@ -1,0 +1,111 @@
+using QualaNo.Messaging;
+using System;
+using System.Text;
+
+namespace QualaNo.Data.Formatters {
+	/// <summary>
+	/// Layout by byte offset: name 0–19, serial 20–27, model 28–35, date 36–44, HW 45–48, channel
+	/// 49, port count 50, ports 51–82.
+	/// </summary>
+	public sealed class DeviceAliveMessageDataFormatter : IMessageFormatter<DeviceAliveMessageData> {
+		/// <summary>
+		/// Adds up to 83 bytes. The hard-coded offsets below must follow this sum.
+		/// </summary>
+		private const int DataLength =
+			1 * 20 +  //Product Name field
+			1 * 8 +  //Serial Number
+			1 * 8 +  //Model Number
+			1 * 9 +  //Date of manufacture
+			1 * 4 +  //HW Version
+			1 * 1 +  //Channel Type
+			1 * 1 +  //Port Count
+			2 * DeviceAliveMessageData.MaxPorts;  //PortsAvailable. 2 bytes per port
+		public static readonly DeviceAliveMessageDataFormatter Default = new DeviceAliveMessageDataFormatter();
+
+		public static IMessageFormatter<DeviceAliveMessageData> DefaultMessageFormatter {
+			get {
+				return Default;
+			}
+		}
+
+
+		Message IMessageFormatter<DeviceAliveMessageData>.Serialize (DeviceAliveMessageData data) {
+			// The buffer starts zeroed, so short or blank strings are null-padded, and an empty
+			// field reads back as "".
+			byte[] bytes = new byte [DataLength];
+
+			//Pack the Product Name field
+			if (!string.IsNullOrWhiteSpace(data.ProductName)) {
+				// Non-ASCII characters become '?'. Longer strings are cut to the field width, and
+				// a string that fills its field exactly has no null terminator.
+				byte[] val = Encoding.ASCII.GetBytes(data.ProductName);
+				Buffer.BlockCopy(val, 0, bytes, 0, Math.Min(20, val.Length));
+			}
+			
+			//Pack the Serial Number field
+			if (!string.IsNullOrWhiteSpace(data.SerialNumber)) {
+				byte[] val = Encoding.ASCII.GetBytes(data.SerialNumber);
+				Buffer.BlockCopy(val, 0, bytes, 20, Math.Min(8, val.Length));
+			}
+
+			//Pack the Model Number field
+			if (!string.IsNullOrWhiteSpace(data.ModelNumber)) {
+				byte[] val = Encoding.ASCII.GetBytes(data.ModelNumber);
+				Buffer.BlockCopy(val, 0, bytes, 28, Math.Min(8, val.Length));
+			}
+
+			//Pack the Date of Manufacture field
+			if (!string.IsNullOrWhiteSpace(data.DateOfManufacture)) {
+				byte[] val = Encoding.ASCII.GetBytes(data.DateOfManufacture);
+				Buffer.BlockCopy(val, 0, bytes, 36, Math.Min(9, val.Length));
+			}
+
+			//Pack the HW Version field
+			if (!string.IsNullOrWhiteSpace(data.HWVersion)) {
+				byte[] val = Encoding.ASCII.GetBytes(data.HWVersion);
+				Buffer.BlockCopy(val, 0, bytes, 45, Math.Min(4, val.Length));
+			}
+
+
+			//Pack the Channel Type
+			bytes [49] = data.ChannelType;
+			//Pack the Port Count
+			bytes [50] = data.PortCount;
+			//Pack the Portsavailable 
+			for (int i = 0; i < DeviceAliveMessageData.MaxPorts; i++) {
+				// BitConverter uses the host's byte order, which is little-endian on the usual
+				// platforms. All 16 slots are written even when PortCount is smaller.
+				Buffer.BlockCopy(BitConverter.GetBytes(data.PortsAvailable [i]), 0, bytes, 51 + (i * 2), 2);
+			}
+
+			return new Message(MessageID.DeviceAlive, bytes);
+		}
+
+		DeviceAliveMessageData IMessageFormatter<DeviceAliveMessageData>.Deserialize(Message message) {
+			DeviceAliveMessageData retVal = new DeviceAliveMessageData();
+
+			byte[] bytes = message.Payload;
+
+			//Validate that the message payload is of the proper length
+			if (bytes.Length < DataLength) {
+				throw new ArgumentException("The message payload is not long enough!", "payload");
+			}
+
+			// Trim removes the null padding at both ends, and any nulls in the middle remain.
+			retVal.ProductName =  Encoding.ASCII.GetString(bytes, 0, 20).Trim('\0');
+			retVal.SerialNumber = Encoding.ASCII.GetString(bytes, 20, 8).Trim('\0');
+			retVal.ModelNumber=   Encoding.ASCII.GetString(bytes, 28, 8).Trim('\0');
+			retVal.DateOfManufacture = Encoding.ASCII.GetString(bytes, 36, 9).Trim('\0');
+			retVal.HWVersion =    Encoding.ASCII.GetString(bytes, 45, 4).Trim('\0');
+			retVal.ChannelType = bytes [49];
+			retVal.PortCount = bytes [50];
+			// All slots are read no matter what PortCount says.
+			for (int i = 0; i < retVal.PortsAvailable.Length; i++) {
+				retVal.PortsAvailable [i] = BitConverter.ToUInt16(bytes, 51 + (i * 2));
+			}
+
+
+			return retVal;
+		}
+	}
+}
