@@ -3,7 +3,7 @@ using QualaNo.Messaging;
 
 namespace QualaNo.Data {
 	/// <summary>
-	/// Serialized as a fixed 83-byte payload; PortsAvailable always has MaxPorts entries, because
+	/// Serialized as a fixed 91-byte payload; PortsAvailable always has MaxPorts entries, because
 	/// the formatter writes and reads every one of them regardless of PortCount.
 	/// </summary>
 	[MessageFormatter(typeof(DeviceAliveMessageDataFormatter))]

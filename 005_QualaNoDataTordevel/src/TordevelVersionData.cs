@@ -1,5 +1,4 @@
 using System;
-using QualaNo.Utilities.Extension;
 
 namespace QualaNo.Data.Tordevel
 {

@@ -65,10 +65,10 @@ namespace ChannelsNet.Mtp
 			StringBuilder str = new StringBuilder();
 
 			str.AppendLine(this.GetType().ToString() + ": " + this.Message);
-			// HResult and MTPResponseCode are from CommonNet.Interop and this file, and
-			// ToString("X") gives uppercase hex without padding, so 0x2001 prints as "0x2001".
-			str.AppendLine("HResult: 0x" + this.hresult.ToString("X") + " " + Enum.GetName(typeof(HResult), this.hresult));
-			str.AppendLine("ResponseCode: 0x" + this.responseCode.ToString("X") + " " + Enum.GetName(typeof(MTPResponseCode), this.responseCode));
+			// The underlying numbers are printed, since ToString("X") gives uppercase hex without
+			// padding there, so 0x2001 prints as "0x2001".
+			str.AppendLine("HResult: 0x" + ((int)this.hresult).ToString("X") + " " + Enum.GetName(typeof(HResult), this.hresult));
+			str.AppendLine("ResponseCode: 0x" + ((uint)this.responseCode).ToString("X") + " " + Enum.GetName(typeof(MTPResponseCode), this.responseCode));
 			str.Append(this.StackTrace);
 
 			return str.ToString();

@@ -4,17 +4,17 @@ using System.Text;
 
 namespace QualaNo.Data.Formatters {
 	/// <summary>
-	/// Layout by byte offset: name 0–19, serial 20–27, model 28–35, date 36–44, HW 45–48, channel
-	/// 49, port count 50, ports 51–82.
+	/// Layout by byte offset: name 0–19, serial 20–27, model 28–43, date 44–52, HW 53–56, channel
+	/// 57, port count 58, ports 59–90.
 	/// </summary>
 	public sealed class DeviceAliveMessageDataFormatter : IMessageFormatter<DeviceAliveMessageData> {
 		/// <summary>
-		/// Adds up to 83 bytes. The hard-coded offsets below must follow this sum.
+		/// Adds up to 91 bytes. The hard-coded offsets below must follow this sum.
 		/// </summary>
 		private const int DataLength =
 			1 * 20 +  //Product Name field
 			1 * 8 +  //Serial Number
-			1 * 8 +  //Model Number
+			1 * 16 +  //Model Number
 			1 * 9 +  //Date of manufacture
 			1 * 4 +  //HW Version
 			1 * 1 +  //Channel Type
@@ -51,31 +51,31 @@ namespace QualaNo.Data.Formatters {
 			//Pack the Model Number field
 			if (!string.IsNullOrWhiteSpace(data.ModelNumber)) {
 				byte[] val = Encoding.ASCII.GetBytes(data.ModelNumber);
-				Buffer.BlockCopy(val, 0, bytes, 28, Math.Min(8, val.Length));
+				Buffer.BlockCopy(val, 0, bytes, 28, Math.Min(16, val.Length));
 			}
 
 			//Pack the Date of Manufacture field
 			if (!string.IsNullOrWhiteSpace(data.DateOfManufacture)) {
 				byte[] val = Encoding.ASCII.GetBytes(data.DateOfManufacture);
-				Buffer.BlockCopy(val, 0, bytes, 36, Math.Min(9, val.Length));
+				Buffer.BlockCopy(val, 0, bytes, 44, Math.Min(9, val.Length));
 			}
 
 			//Pack the HW Version field
 			if (!string.IsNullOrWhiteSpace(data.HWVersion)) {
 				byte[] val = Encoding.ASCII.GetBytes(data.HWVersion);
-				Buffer.BlockCopy(val, 0, bytes, 45, Math.Min(4, val.Length));
+				Buffer.BlockCopy(val, 0, bytes, 53, Math.Min(4, val.Length));
 			}
 
 
 			//Pack the Channel Type
-			bytes [49] = data.ChannelType;
+			bytes [57] = data.ChannelType;
 			//Pack the Port Count
-			bytes [50] = data.PortCount;
+			bytes [58] = data.PortCount;
 			//Pack the Portsavailable 
 			for (int i = 0; i < DeviceAliveMessageData.MaxPorts; i++) {
 				// BitConverter uses the host's byte order, which is little-endian on the usual
 				// platforms. All 16 slots are written even when PortCount is smaller.
-				Buffer.BlockCopy(BitConverter.GetBytes(data.PortsAvailable [i]), 0, bytes, 51 + (i * 2), 2);
+				Buffer.BlockCopy(BitConverter.GetBytes(data.PortsAvailable [i]), 0, bytes, 59 + (i * 2), 2);
 			}
 
 			return new Message(MessageID.DeviceAlive, bytes);
@@ -94,14 +94,14 @@ namespace QualaNo.Data.Formatters {
 			// Trim removes the null padding at both ends, and any nulls in the middle remain.
 			retVal.ProductName =  Encoding.ASCII.GetString(bytes, 0, 20).Trim('\0');
 			retVal.SerialNumber = Encoding.ASCII.GetString(bytes, 20, 8).Trim('\0');
-			retVal.ModelNumber=   Encoding.ASCII.GetString(bytes, 28, 8).Trim('\0');
-			retVal.DateOfManufacture = Encoding.ASCII.GetString(bytes, 36, 9).Trim('\0');
-			retVal.HWVersion =    Encoding.ASCII.GetString(bytes, 45, 4).Trim('\0');
-			retVal.ChannelType = bytes [49];
-			retVal.PortCount = bytes [50];
+			retVal.ModelNumber=   Encoding.ASCII.GetString(bytes, 28, 16).Trim('\0');
+			retVal.DateOfManufacture = Encoding.ASCII.GetString(bytes, 44, 9).Trim('\0');
+			retVal.HWVersion =    Encoding.ASCII.GetString(bytes, 53, 4).Trim('\0');
+			retVal.ChannelType = bytes [57];
+			retVal.PortCount = bytes [58];
 			// All slots are read no matter what PortCount says.
 			for (int i = 0; i < retVal.PortsAvailable.Length; i++) {
-				retVal.PortsAvailable [i] = BitConverter.ToUInt16(bytes, 51 + (i * 2));
+				retVal.PortsAvailable [i] = BitConverter.ToUInt16(bytes, 59 + (i * 2));
 			}
 
 
