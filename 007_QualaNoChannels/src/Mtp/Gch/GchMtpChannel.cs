@@ -21,7 +21,7 @@ namespace QualaNo.Channels.Mtp.Gch
         {
             HResult hres = Client.RetrieveObject(
                 (uint)HawkMTPCommandID.CMD_GET_VERSION,
-                handle: 0u,
+                object_id: 0u,
                 out byte[] versionData
                 );
             // Stays zero when the call itself fails, because the short-circuit skips reading the

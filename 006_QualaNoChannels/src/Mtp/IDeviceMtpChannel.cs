@@ -1,0 +1,8 @@
+using ChannelsNet;
+
+namespace QualaNo.Channels.Mtp
+{
+    public interface IDeviceMtpChannel : IChannel<string>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using ChannelsNet;
+
+namespace QualaNo.Channels.Net
+{
+    public interface IDeviceUdpChannel : IChannel<NetworkConnectionInfo>
+    {
+    }
+}
