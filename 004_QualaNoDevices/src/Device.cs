@@ -6,8 +6,8 @@ using QualaNo.Channels.Net;
 namespace QualaNo.Devices
 {
     /// <summary>
-    /// Fallback device that DeviceFactory builds for every model other than Quad1, Quad2 and Hawk1.
-    /// It owns its three channels and disposes them.
+    /// Fallback device that DeviceFactory builds for every model other than TORDEVELBeta,
+    /// TORDEVEL100 and GCH100. It owns its three channels and disposes them.
     /// </summary>
     public class Device : IDevice
     {

@@ -36,10 +36,10 @@ namespace QualaNo.Devices
             // Each device gets its own MTP client from the factory, whichever class is chosen.
             switch (modelType)
             {
-                case DeviceModelType.Quad1:
-                case DeviceModelType.Quad2:
+                case DeviceModelType.TORDEVELBeta:
+                case DeviceModelType.TORDEVEL100:
                     return new GCQuad(deviceInfo, productType, modelType, mtpClientFactoryLazy.Value());
-                case DeviceModelType.Hawk1:
+                case DeviceModelType.GCH100:
                     return new GCHawk(deviceInfo, productType, modelType, mtpClientFactoryLazy.Value());
                 default:
                     return new Device(deviceInfo, productType, modelType, mtpClientFactoryLazy.Value());

@@ -1,5 +1,7 @@
 using System;
 using QualaNo.Data;
+using QualaNo.Channels.Mtp;
+using QualaNo.Channels.Net;
 using QualaNo.Channels.Mtp.Gch;
 using QualaNo.Channels.Net.Gch;
 

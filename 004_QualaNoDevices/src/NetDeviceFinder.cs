@@ -19,7 +19,10 @@ namespace QualaNo.Devices
     /// </summary>
     public class NetDeviceFinder : INetDeviceFinder
     {
-        private static readonly IPEndPoint UdpBroadcastEndpoint = new IPEndPoint(IPAddress.Broadcast, 9965);
+        /// <summary>
+        /// Where FindDevices sends HostAlive; read when a finder is created.
+        /// </summary>
+        public static IPEndPoint UdpBroadcastEndpoint { get; set; } = new IPEndPoint(IPAddress.Broadcast, 9965);
         private readonly List<DeviceConnectionInfo<NetworkConnectionInfo>> deviceConnectionInfos;
         public ReadOnlyCollection<DeviceConnectionInfo<NetworkConnectionInfo>> DeviceConnectionInfos
         {
@@ -149,11 +152,11 @@ namespace QualaNo.Devices
                 if (!udpChannels.TryGetValue(message.LocalEndPoint, out udpChannel))
                     return;
 
-                if (message.Message.ID == (ushort)UdpMessageID.DeviceAlive)
+                if (message.Message.ID == MessageID.DeviceAlive)
                 {
                     // The acknowledgement is sent before parsing and filtering. A device whose
                     // reply is later rejected is still acknowledged.
-                    udpChannel.Send(new Message((ushort)UdpMessageID.DeviceAliveRecieved, new byte[0]), message.RemoteEndPoint);
+                    udpChannel.Send(new Message(MessageID.DeviceAliveReceived, new byte[0]), message.RemoteEndPoint);
 
                     DeviceAliveMessageData msgData = DeviceAliveMessageDataFormatter.DefaultMessageFormatter.Deserialize(message.Message);
 

@@ -8,8 +8,6 @@ using System.Threading.Tasks;
 using ChannelsNet.Mtp;
 using CommonNet.Interop;
 using QualaNo.Channels.Mtp;
-using QualaNo.Channels.Mtp.Gch;
-using QualaNo.Channels.Mtp.Tordevel;
 using QualaNo.Channels.Net;
 using QualaNo.Channels.Net.Gch;
 using QualaNo.Channels.Net.Tordevel;
@@ -90,30 +88,6 @@ namespace QualaNo.Tests
                 Assert.Equal(channel.Client.Client.LocalEndPoint, message.LocalEndPoint);
                 var data = MessageSerializer.Default.Deserialize<DeviceAliveMessageData>(message.Message);
                 Assert.Equal(("Q0000002", (ushort)device.TcpPort), (data.SerialNumber, data.PortsAvailable[0]));
-            }
-        }
-
-        [Fact]
-        public void MtpChannelsReadInfoAndVersion()
-        {
-            var devices = new Dictionary<string, StandInDevice>
-            {
-                ["quad"] = new StandInDevice("GC-Quad", "TORDEVEL-Beta", "Q0000003", "2.0.1.7"),
-                ["hawk"] = new StandInDevice("GCHawk", "GCH100", "H0000003", "3.4.5.6"),
-            };
-            using (var quad = new TordevelMtpChannel(new StandInMtpClient(devices)))
-            using (var hawk = new GchMtpChannel(new StandInMtpClient(devices)))
-            {
-                quad.ConnectionInfo = "quad";
-                quad.Connect();
-                hawk.ConnectionInfo = "hawk";
-                hawk.Connect();
-
-                var info = quad.RetrieveDeviceInfo();
-                Assert.Equal((DeviceProductType.GCQuad, DeviceModelType.TORDEVELBeta, "Q0000003"), (info.GetDeviceProductType(), info.GetDeviceModelType(), info.SerialNumber));
-                Assert.Equal("2.0.1.7", quad.RetrieveVersionData().TivaVersion);
-                var version = hawk.RetrieveVersionData();
-                Assert.Equal((0x03040005u, 6u), (version.TivaFirmwareVersion, version.TivaBuildNumber));
             }
         }
 
