@@ -92,6 +92,25 @@ namespace QualaNo.Tests
         }
 
         [Fact]
+        public void SettingConnectionInfoKeepsOrDropsTheConnection()
+        {
+            using (var channel = new DeviceUdpChannel())
+            {
+                var info = new NetworkConnectionInfo(Hosting.AnyLocal, new IPEndPoint(IPAddress.Loopback, 9));
+                channel.ConnectionInfo = info;
+                channel.Connect();
+                var client = channel.Client;
+
+                channel.ConnectionInfo = new NetworkConnectionInfo(new IPEndPoint(IPAddress.Loopback, 0), new IPEndPoint(IPAddress.Loopback, 9));
+                channel.Connect();
+                Assert.Same(client, channel.Client);
+
+                channel.ConnectionInfo = new NetworkConnectionInfo(Hosting.AnyLocal, new IPEndPoint(IPAddress.Loopback, 10));
+                Assert.Null(channel.Client);
+            }
+        }
+
+        [Fact]
         public void RefusedMtpCommandThrowsWithResponseCode()
         {
             var devices = new Dictionary<string, StandInDevice> { ["quad"] = new StandInDevice("GC-Quad", "TORDEVEL100", "Q0000004", "1.0") };

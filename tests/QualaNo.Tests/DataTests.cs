@@ -1,7 +1,10 @@
+using System;
 using ChannelsNet.Mtp;
 using CommonNet.Interop;
 using QualaNo.Data;
 using QualaNo.Data.Tordevel;
+using QualaNo.Devices;
+using QualaNo.Channels.Net;
 using Xunit;
 
 namespace QualaNo.Tests
@@ -40,6 +43,15 @@ namespace QualaNo.Tests
             Assert.False(comparer.Equals(a, new DeviceInfo { ProductName = "GC-Quad", SerialNumber = "H1", ModelNumber = "GCH100" }));
             Assert.False(comparer.Equals(a, null));
             Assert.True(comparer.Equals(null, null));
+        }
+
+        [Fact]
+        public void ConnectionInfoNeedsDeviceInfoAndReferenceConnectionInfo()
+        {
+            Assert.Throws<ArgumentNullException>(() => new DeviceConnectionInfo<string>(null, "id"));
+            Assert.Throws<ArgumentNullException>(() => new DeviceConnectionInfo<string>(new DeviceInfo(), null));
+            // A value-type connection info is never null, so its default is accepted.
+            Assert.Null(new DeviceConnectionInfo<NetworkConnectionInfo>(new DeviceInfo(), default(NetworkConnectionInfo)).ConnectionInfo.RemoteEndPoint);
         }
 
         [Fact]

@@ -1,8 +1,12 @@
+using System;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using QualaNo.Data;
 using QualaNo.Devices;
+using QualaNo.Messaging;
 using QualaNo.StandIns;
 using Xunit;
 
@@ -26,6 +30,37 @@ namespace QualaNo.Tests
                     Assert.Equal(Hosting.TcpEndPoint(device), found.ConnectionInfo.RemoteEndPoint);
                     Assert.Equal(Hosting.AnyLocal, found.ConnectionInfo.LocalEndPoint);
                     Assert.True(Hosting.WaitUntil(() => device.ReceivedIds.Contains(MessageID.DeviceAliveReceived)));
+                }
+            }
+        }
+
+        [Fact]
+        public async Task NetDeviceFinderSkipsRepliesWithoutPortsOrOfAnotherChannelType()
+        {
+            using (var fake = new UdpClient())
+            {
+                fake.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                fake.Client.Bind(new IPEndPoint(IPAddress.Any, 0));
+                NetDeviceFinder.UdpBroadcastEndpoint = new IPEndPoint(IPAddress.Parse("127.255.255.255"), ((IPEndPoint)fake.Client.LocalEndPoint).Port);
+                using (var finder = new NetDeviceFinder(Hosting.AnyLocal))
+                {
+                    finder.FindDevices();
+                    var host = (await fake.ReceiveAsync()).RemoteEndPoint;
+                    Action<string, byte, byte> reply = (serial, channelType, portCount) =>
+                    {
+                        var data = new DeviceAliveMessageData { ProductName = "GC-Quad", ModelNumber = "TORDEVEL100", SerialNumber = serial, ChannelType = channelType, PortCount = portCount };
+                        data.PortsAvailable[0] = 4000;
+                        var payload = MessageSerializer.Default.Serialize(data).Payload;
+                        var frame = BitConverter.GetBytes(MessageID.DeviceAlive).Concat(BitConverter.GetBytes((ushort)payload.Length)).Concat(payload).ToArray();
+                        fake.Send(frame, frame.Length, host);
+                    };
+
+                    Assert.True(Hosting.WaitUntil(() => { reply("F1", 0, 1); return finder.DeviceConnectionInfos.Count == 1; }));
+                    reply("F2", 1, 1);
+                    reply("F3", 0, 0);
+                    reply("F4", 0, 1);
+                    Assert.True(Hosting.WaitUntil(() => finder.DeviceConnectionInfos.Count == 2));
+                    Assert.Equal(new[] { "F1", "F4" }, finder.DeviceConnectionInfos.Select(x => x.DeviceInfo.SerialNumber));
                 }
             }
         }
@@ -56,6 +91,38 @@ namespace QualaNo.Tests
 
                     foreach (var device in devices)
                         device.Dispose();
+                }
+            }
+        }
+
+        private class ListedMtpDevices : IMtpDeviceFinder
+        {
+            public ReadOnlyCollection<DeviceConnectionInfo<string>> DeviceConnectionInfos { get; set; }
+            public void FindDevices() { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public async Task DeviceFoundOverMtpAndNetworkIsOneDevice()
+        {
+            Hosting.RegisterMtpClients();
+            using (var quad = Hosting.Start("GC-Quad", "TORDEVEL-Beta", "Q0000009", "4.3.2.1"))
+            {
+                Hosting.MtpDevices["usb-both"] = quad;
+                Hosting.BroadcastTo(quad);
+                var info = new DeviceInfo { ProductName = "GC-Quad", ModelNumber = "TORDEVEL-Beta", SerialNumber = "Q0000009" };
+                var mtpFinder = new ListedMtpDevices { DeviceConnectionInfos = Array.AsReadOnly(new[] { new DeviceConnectionInfo<string>(info, "usb-both") }) };
+                var netFinder = new NetDeviceFinder(Hosting.AnyLocal);
+                using (var manager = new DeviceManager(new[] { mtpFinder }, netFinder))
+                {
+                    Assert.True(Hosting.WaitUntil(() => { manager.Refresh(); return netFinder.DeviceConnectionInfos.Count == 1; }));
+                    manager.Refresh();
+
+                    using (var device = (GCQuad)manager.Devices.Single())
+                    {
+                        Assert.Equal("4.3.2.1", device.Mtp.RetrieveVersionData().TivaVersion);
+                        Assert.Equal("4.3.2.1", (await device.Tcp.GetVersionData(2000)).TivaVersion);
+                    }
                 }
             }
         }
