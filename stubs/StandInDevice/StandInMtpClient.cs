@@ -66,6 +66,7 @@ namespace QualaNo.StandIns
         public HResult RetrieveObject(uint command, uint object_id, out byte[] object_buffer)
         {
             object_buffer = new byte[] { };
+            lastResponseCode = MTPResponseCode.MTP_RESPONSE_OK;
             if (connected == null)
                 lastResponseCode = MTPResponseCode.MTP_RESPONSE_SESSION_NOT_OPEN;
             else if (command == GetDeviceInfo)
@@ -74,8 +75,6 @@ namespace QualaNo.StandIns
                 object_buffer = connected.VersionPayload();
             else
                 lastResponseCode = MTPResponseCode.MTP_RESPONSE_OPERATION_NOT_SUPPORTED;
-
-            if (object_buffer.Length > 0) lastResponseCode = MTPResponseCode.MTP_RESPONSE_OK;
             return HResult.S_OK;
         }
 
