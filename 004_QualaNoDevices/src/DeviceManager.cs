@@ -139,6 +139,9 @@ namespace QualaNo.Devices
                     (netDeviceFinder as IDisposable)?.Dispose();
                     foreach (var mtpDeviceFinder in mtpDeviceFinders)
                         (mtpDeviceFinder as IDisposable)?.Dispose();
+                    lock (devicesLock)
+                        foreach (var device in devices)
+                            device.Dispose();
                 }
 
                 _disposed = true;

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Runtime.Serialization;
 using ChannelsNet.Mtp;
 using CommonNet.Interop;
 using QualaNo.Data;
@@ -88,6 +90,15 @@ namespace QualaNo.Tests
             var text = new MTPChannelException(HResult.E_Fail, MTPResponseCode.MTP_RESPONSE_OK, "failed").ToString();
             Assert.Contains("HResult: 0x80004005 E_Fail", text);
             Assert.Contains("ResponseCode: 0x2001", text);
+
+            // Formatter-based serialization, as across a remoting boundary, keeps both codes.
+#pragma warning disable SYSLIB0050, SYSLIB0051
+            var info = new SerializationInfo(typeof(MTPChannelException), new FormatterConverter());
+            new MTPChannelException(HResult.E_Fail, MTPResponseCode.MTP_RESPONSE_SESSION_NOT_OPEN, "refused").GetObjectData(info, new StreamingContext());
+#pragma warning restore SYSLIB0050, SYSLIB0051
+            var constructor = typeof(MTPChannelException).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SerializationInfo), typeof(StreamingContext) }, null);
+            var restored = (MTPChannelException)constructor.Invoke(new object[] { info, new StreamingContext() });
+            Assert.Equal((HResult.E_Fail, MTPResponseCode.MTP_RESPONSE_SESSION_NOT_OPEN, "refused"), (restored.HRes, restored.ResponseCode, restored.Message));
         }
     }
 }

@@ -74,11 +74,12 @@ namespace QualaNo.Tests
             using (var other = Hosting.Start("GC-Quad", "TORDEVEL200", "Q0000007", "9.9", quad.UdpPort))
             {
                 Hosting.BroadcastTo(quad);
+                ReadOnlyCollection<IDevice> devices;
                 using (var manager = new DeviceManager(new IMtpDeviceFinder[0], new NetDeviceFinder(Hosting.AnyLocal)))
                 {
                     Assert.True(Hosting.WaitUntil(() => { manager.Refresh(); return manager.Devices.Count == 3; }));
                     manager.Refresh();
-                    var devices = manager.Devices;
+                    devices = manager.Devices;
                     Assert.Equal(3, devices.Count);
 
                     var gcQuad = devices.OfType<GCQuad>().Single();
@@ -88,10 +89,10 @@ namespace QualaNo.Tests
                     Assert.Equal((DeviceProductType.GCHawk, DeviceModelType.GCH100), (gcHawk.ProductType, gcHawk.ModelType));
                     Assert.Equal("1.2.3.4", (await gcQuad.Tcp.GetVersionData(2000)).TivaVersion);
                     Assert.Equal(17u, (await gcHawk.Tcp.GetVersionData(2000)).TivaBuildNumber);
-
-                    foreach (var device in devices)
-                        device.Dispose();
                 }
+
+                // Disposing the manager disposes its devices and their channels.
+                Assert.All(devices, x => Assert.Throws<ObjectDisposedException>(() => x.Tcp.Connect()));
             }
         }
 

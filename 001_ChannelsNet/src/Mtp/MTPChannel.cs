@@ -249,8 +249,13 @@ namespace ChannelsNet.Mtp
                         if (deviceID.Equals(connectionInfo))
                         {
                             // Disconnect is queued to the thread pool so the callback returns
-                            // without waiting on commLock.
-                            ThreadPool.QueueUserWorkItem(_ => Disconnect());
+                            // without waiting on commLock. By the time it runs the channel may be
+                            // disposed or set to another device, which is then left alone.
+                            ThreadPool.QueueUserWorkItem(_ =>
+                            {
+                                lock (commLock)
+                                    if (!disposed && deviceID.Equals(connectionInfo)) Disconnect();
+                            });
                         }
                         break;
                 }

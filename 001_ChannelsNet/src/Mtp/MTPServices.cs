@@ -44,16 +44,23 @@ namespace ChannelsNet.Mtp
 		}
 
 		/// <summary>
-		/// This constructor writes the two codes into the serialization info rather than reading
-		/// them back, so after deserialization both fields hold their default values.
+		/// Reads back the two codes that GetObjectData wrote. "HResult" is taken by the base class,
+		/// so the code is kept as "HRes".
 		/// </summary>
 		protected MTPChannelException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context)
 		{
 			if (info != null)
 			{
-				info.AddValue("HResult", hresult);
-				info.AddValue("ResponseCode", responseCode);
+				hresult = (HResult)info.GetValue("HRes", typeof(HResult));
+				responseCode = (MTPResponseCode)info.GetValue("ResponseCode", typeof(MTPResponseCode));
 			}
+		}
+
+		public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("HRes", hresult);
+			info.AddValue("ResponseCode", responseCode);
 		}
 
 		/// <summary>
