@@ -19,7 +19,7 @@ namespace QualaNo.Data {
 				return true;
 			if (x == null || y == null)
 				return false;
-			//Check whether the factors' properties are equal.
+			//Check whether the devices' properties are equal.
 			if (x.ProductName == y.ProductName && x.SerialNumber == y.SerialNumber && x.ModelNumber == y.ModelNumber)
 				return true;
 			return false;
@@ -29,7 +29,7 @@ namespace QualaNo.Data {
 			// Hashes only SerialNumber and ModelNumber, as hash*33 ^ model. Equal items still hash
 			// alike because both fields take part in Equals.
 			int hashID = obj.SerialNumber.GetHashCode();
-			//Calculate the hash code for the factor.
+			//Calculate the hash code for the device.
 			return ((hashID << 5) + hashID) ^ obj.ModelNumber.GetHashCode();
 		}
 	}

@@ -38,10 +38,10 @@ namespace QualaNo.Data {
 		/// </summary>
 		public string ErrorString {
 			get {
-				uint Z = this.ErrorCode / 100;
-				string S = Convert.ToString(this.ErrorCode - (Z * 100));
-				return ((char)(Z+64)).ToString() + 
-					S;
+				uint hundreds = this.ErrorCode / 100;
+				string remainder = Convert.ToString(this.ErrorCode - (hundreds * 100));
+				return ((char)(hundreds+64)).ToString() + 
+					remainder;
 			}
 		}
 
