@@ -36,7 +36,7 @@ namespace QualaNo.Channels.Mtp.Gch
 
             // Same 20-byte layout as the network reply: five 32-bit values at offsets 0 through 16
             // in host byte order.
-            GchVersionData result = new GchVersionData
+            return new GchVersionData
             {
                 TivaFirmwareVersion = BitConverter.ToUInt32(versionData, 0),
                 TivaBuildNumber = BitConverter.ToUInt32(versionData, 4),
@@ -44,7 +44,6 @@ namespace QualaNo.Channels.Mtp.Gch
                 RadioFirmwareVersion = BitConverter.ToUInt32(versionData, 12),
                 FpgaFirmwareVersion = BitConverter.ToUInt32(versionData, 16),
             };
-            return result;
         }
 
         private enum HawkMTPCommandID : uint

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using QualaNo.Channels.Net;
+using QualaNo.Channels.Net.Tordevel;
 using QualaNo.Data.Gch;
 using QualaNo.Messaging;
 
@@ -15,33 +16,30 @@ namespace QualaNo.Channels.Net.Gch
     {
         public Task StartCalibration()
         {
-            var message = new Message(559, new byte[0]);
-            return SendAsync(message);
+            return SendAsync(new Message(559, new byte[0]));
         }
 
         public Task StopCalibration()
         {
-            var message = new Message(560, new byte[0]);
-            return SendAsync(message);
+            return SendAsync(new Message(560, new byte[0]));
         }
 
         /// <summary>
-        /// Waits up to timeout_ms for a reply with ID 4611; the payload is read as five consecutive
-        /// 32-bit unsigned values.
+        /// Waits up to timeout_ms for an MI_GET_VERSION_ACK reply; the payload is read as five
+        /// consecutive 32-bit unsigned values.
         /// </summary>
         public async Task<GchVersionData> GetVersionData(double timeout_ms = 500)
         {
-            var message = new Message(515, new byte[0]);
             var response = await SendReceiveAsync(
-                message,
-                expectedResponse: 4611,
+                new Message((ushort)MIControlCode.CTRL_GET_VERSION, new byte[0]),
+                expectedResponse: (ushort)MIHeaderCode.MI_GET_VERSION_ACK,
                 timeout_ms
                 ).ConfigureAwait(false);
 
             // Payload must hold at least 20 bytes; BitConverter uses the host byte order, so
             // offsets 0, 4, 8, 12 and 16 map to the five fields.
             byte[] payload = response.Message.Payload;
-            GchVersionData result = new GchVersionData
+            return new GchVersionData
             {
                 TivaFirmwareVersion = BitConverter.ToUInt32(payload, 0),
                 TivaBuildNumber = BitConverter.ToUInt32(payload, 4),
@@ -49,7 +47,6 @@ namespace QualaNo.Channels.Net.Gch
                 RadioFirmwareVersion = BitConverter.ToUInt32(payload, 12),
                 FpgaFirmwareVersion = BitConverter.ToUInt32(payload, 16),
             };
-            return result;
         }
     }
 }
