@@ -20,7 +20,7 @@ namespace ChannelsNet.Mtp
 		/// </summary>
 		HResult RetrieveObject(uint command, uint object_id, out byte[] object_buffer);
 		HResult SendObject(uint command, uint object_id, byte[] object_buffer);
-		MTPResponseCode		GetLastResponseCode();
+		MTPResponseCode GetLastResponseCode();
 		string[] GetDeviceIds();
 	}
 

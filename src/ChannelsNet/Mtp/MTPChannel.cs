@@ -291,7 +291,7 @@ namespace ChannelsNet.Mtp
             lock(commLock)
             {
                 if (disposed) throw new ObjectDisposedException("MTPChannel");
-                var result = HResult.S_OK; ;
+                var result = HResult.S_OK;
                 var object_buffer = IntPtr.Zero;
                 var object_size = 0u;
 

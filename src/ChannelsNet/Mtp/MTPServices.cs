@@ -14,7 +14,7 @@ namespace ChannelsNet.Mtp
 	/// Carries both the COM HRESULT and the device's MTP response code, so a caller can tell a
 	/// host-side failure from a device refusal.
 	/// </summary>
-	public class  MTPChannelException: Exception
+	public class MTPChannelException: Exception
 	{
 		private HResult hresult;
 

@@ -17,7 +17,7 @@ namespace QualaNo.Data.Tordevel
             {
                 // Empty parts are dropped, so "1..2" reads as 1.2, not 1.0.2; a non-numeric part
                 // throws a FormatException.
-                String[] fvArray = (value).Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                String[] fvArray = value.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                 // Both fields are reset first so a shorter string never keeps parts of the
                 // previous version.
                 TivaFirmwareVersion = 0;
@@ -41,7 +41,7 @@ namespace QualaNo.Data.Tordevel
             get { return RadioMajorVersion.ToString() + "." + RadioMinorVersion.ToString() + "." + RadioReleaseVersion.ToString(); }
             set
             {
-                String[] fvArray = (value).Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
+                String[] fvArray = value.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
                 RadioFirmwareVersion = 0;
 
                 if (fvArray.Length >= 1)
